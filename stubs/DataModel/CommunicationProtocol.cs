@@ -1,0 +1,9 @@
+// Stand-in for the host platform's data model library, which is not to be had here.
+namespace torneTec.Veos.Libraries.DataModel
+{
+    public enum CommunicationProtocol
+    {
+        BlockingDataExchange,
+        FilePort
+    }
+}

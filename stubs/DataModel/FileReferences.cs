@@ -1,0 +1,8 @@
+// Stand-in for the host platform's data model library, which is not to be had here.
+namespace torneTec.Veos.Libraries.DataModel
+{
+    public class FileReferences
+    {
+        public ElementReference<string> DebugSymbolFile { get; set; } = new ElementReference<string>(null);
+    }
+}

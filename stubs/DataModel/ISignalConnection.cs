@@ -1,0 +1,12 @@
+// Stand-in for the host platform's data model library, which is not to be had here.
+namespace torneTec.Veos.Libraries.DataModel
+{
+    public interface ISignalConnection
+    {
+        ICommunicationPackage Parent { get; }
+
+        ElementReference<IOutSignal> OutSignalReference { get; }
+
+        ElementReference<IInSignal> InSignalReference { get; }
+    }
+}

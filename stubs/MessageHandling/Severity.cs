@@ -1,0 +1,9 @@
+// Stand-in for the host platform's message log library, which is not to be had here.
+namespace torneTec.Veos.Libraries.VeosCore.MessageHandling
+{
+    public enum Severity
+    {
+        Warning,
+        Error
+    }
+}

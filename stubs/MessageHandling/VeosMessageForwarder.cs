@@ -1,0 +1,36 @@
+// Stand-in for the host platform's message log library, which is not to be had here.
+using System;
+using System.Collections.Generic;
+
+namespace torneTec.Veos.Libraries.VeosCore.MessageHandling
+{
+    /// <summary>
+    /// Writes each message as one line to the console, indented by the contexts that are open.
+    /// </summary>
+    public class VeosMessageForwarder
+    {
+        private readonly Stack<IVeosBaseMessage> contexts = new Stack<IVeosBaseMessage>();
+
+        public static VeosMessageForwarder Default { get; } = new VeosMessageForwarder();
+
+        /// <summary>
+        /// Writes the message and makes it the context of the messages that follow until
+        /// RemoveContext.
+        /// </summary>
+        public void Submit(IVeosBaseMessage message, VeosMessageType messageType)
+        {
+            Submit(message);
+            contexts.Push(message);
+        }
+
+        public void Submit(IVeosBaseMessage message)
+        {
+            Console.WriteLine($"{new string(' ', 2 * contexts.Count)}{message.Severity} {message.ModuleName} {message.MainModuleNumber}-{message.SubModuleNumber}-{message.MessageCode}: {string.Join(" | ", message.Parameters)}");
+        }
+
+        public void RemoveContext()
+        {
+            contexts.Pop();
+        }
+    }
+}
