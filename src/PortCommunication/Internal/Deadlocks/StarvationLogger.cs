@@ -49,19 +49,19 @@ namespace torneTec.Veos.Components.PortCommunication.Internal.Deadlocks
         }
 
         /// <summary>
-        /// OutputDisconnected is the only reason whose text names the output process; unknown
-        /// reasons fall back to the enum name.
+        /// Each reason text is formatted with the output process's name; unknown reasons fall back
+        /// to the enum name.
         /// </summary>
         private static string GetReasonString(StarvationReason reason, string outVpuName)
         {
             switch (reason)
             {
                 case StarvationReason.OutputBlocked:
-                    return Resources.StarvationReasonOutputBlocked;
+                    return string.Format(Resources.StarvationReasonOutputBlocked, outVpuName);
                 case StarvationReason.OutputNotTriggered:
-                    return Resources.StarvationReasonOutputNotTriggered;
+                    return string.Format(Resources.StarvationReasonOutputNotTriggered, outVpuName);
                 case StarvationReason.OutputNoValueProvided:
-                    return Resources.StarvationReasonOutputNoValueProvided;
+                    return string.Format(Resources.StarvationReasonOutputNoValueProvided, outVpuName);
                 case StarvationReason.OutputDisconnected:
                     return string.Format(Resources.StarvationReasonVpuDisconnected, outVpuName);
                 default:
