@@ -15,8 +15,6 @@ namespace torneTec.Veos.Libraries.VeosCore.MessageHandling
 
         int MessageCode { get; }
 
-        DialogFormat DialogFormat { get; }
-
         IReadOnlyList<string> Parameters { get; }
     }
 }

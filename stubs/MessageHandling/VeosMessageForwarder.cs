@@ -1,6 +1,5 @@
 // Stand-in for the host platform's message log library, which is not to be had here.
 using System;
-using System.Collections.Generic;
 
 namespace torneTec.Veos.Libraries.VeosCore.MessageHandling
 {
@@ -9,7 +8,7 @@ namespace torneTec.Veos.Libraries.VeosCore.MessageHandling
     /// </summary>
     public class VeosMessageForwarder
     {
-        private readonly Stack<IVeosBaseMessage> contexts = new Stack<IVeosBaseMessage>();
+        private int openContexts;
 
         public static VeosMessageForwarder Default { get; } = new VeosMessageForwarder();
 
@@ -20,17 +19,17 @@ namespace torneTec.Veos.Libraries.VeosCore.MessageHandling
         public void Submit(IVeosBaseMessage message, VeosMessageType messageType)
         {
             Submit(message);
-            contexts.Push(message);
+            openContexts++;
         }
 
         public void Submit(IVeosBaseMessage message)
         {
-            Console.WriteLine($"{new string(' ', 2 * contexts.Count)}{message.Severity} {message.ModuleName} {message.MainModuleNumber}-{message.SubModuleNumber}-{message.MessageCode}: {string.Join(" | ", message.Parameters)}");
+            Console.WriteLine($"{new string(' ', 2 * openContexts)}{message.Severity} {message.ModuleName} {message.MainModuleNumber}-{message.SubModuleNumber}-{message.MessageCode}: {string.Join(" | ", message.Parameters)}");
         }
 
         public void RemoveContext()
         {
-            contexts.Pop();
+            openContexts--;
         }
     }
 }
