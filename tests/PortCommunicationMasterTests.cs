@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using torneTec.Veos.Components.PortCommunication.Internal.Deadlocks;
 using torneTec.Veos.Libraries.DataModel;
 using torneTec.Veos.Simulator;
 using Xunit;
@@ -106,6 +107,23 @@ namespace torneTec.Veos.Components.Tests
                 var headers = log.ToString().Split('\n').Where(l => l.StartsWith("Error")).ToArray();
                 Assert.Equal(new[] { "Error PortCommunication 99-300-2: A → B → A", "Error PortCommunication 99-300-3: C → A" }, headers.Select(h => h.TrimEnd()));
             }
+        }
+
+        [Fact]
+        public void SplitsEdgesThatNoRootReachesIntoAChain()
+        {
+            // A waits on B and on C, and B on A, so no edge is a root once the cycle is taken.
+            Starvation Edge(ApplicationProcess waiting, ApplicationProcess output) =>
+                new Starvation(new StarvationPort(waiting.Id, 0), new StarvationPort(output.Id, 0), StarvationReason.OutputBlocked);
+            var graph = new WaitForGraph(Edge(a, b));
+            graph.Add(Edge(a, c));
+            graph.Add(Edge(b, a));
+
+            var paths = graph.StarvationPaths.ToList();
+
+            Assert.Equal(2, paths.Count);
+            Assert.True(paths[0].IsDeadlockCycle);
+            Assert.Equal(c.Id, Assert.Single(paths[1]).OutPort.VpuId);
         }
 
         [Theory]

@@ -126,7 +126,8 @@ namespace torneTec.Veos.Components.PortCommunication.Internal.Deadlocks
 
             List<int> rootEdges = this.FindRootNodeIndexes();
 
-            // Each pass adds the longest chain from a still-unused root.
+            // Each pass adds the longest chain from a still-unused root, or, once no root is left,
+            // the chain from the first unused edge.
             while (usedEdges.Count < this.allStarvations.Count)
             {
                 List<int> longestPath = null;
@@ -142,6 +143,7 @@ namespace torneTec.Veos.Components.PortCommunication.Internal.Deadlocks
                     }
                 }
 
+                longestPath = longestPath ?? this.CreateStarvationPath(usedEdges, Enumerable.Range(0, this.allStarvations.Count).First(i => !usedEdges.Contains(i)));
                 this.starvationPaths.Add(new StarvationPath(longestPath.Select(i => this.allStarvations[i])));
                 usedEdges.UnionWith(longestPath);
             }
