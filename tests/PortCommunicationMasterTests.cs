@@ -112,7 +112,7 @@ namespace torneTec.Veos.Components.Tests
         [Fact]
         public void SplitsEdgesThatNoRootReachesIntoAChain()
         {
-            // A waits on B and on C, and B on A, so no edge is a root once the cycle is taken.
+            // A waits on B and on C, and B on A, so no edge is a root.
             Starvation Edge(ApplicationProcess waiting, ApplicationProcess output) =>
                 new Starvation(new StarvationPort(waiting.Id, 0), new StarvationPort(output.Id, 0), StarvationReason.OutputBlocked);
             var graph = new WaitForGraph(Edge(a, b));
