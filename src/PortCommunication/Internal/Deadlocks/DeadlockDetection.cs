@@ -9,7 +9,7 @@ namespace torneTec.Veos.Components.PortCommunication.Internal.Deadlocks
     {
         private readonly RuntimeData runtimeData;
         private readonly List<NodeState> nodeStatesSnapshot;
-        private readonly ulong snapshotsimulationTicksCounter;
+        private readonly ulong snapshotSimulationTicksCounter;
         private readonly Lazy<List<WaitForGraph>> deadlocks;
 
         /// <summary>
@@ -20,7 +20,7 @@ namespace torneTec.Veos.Components.PortCommunication.Internal.Deadlocks
         {
             this.runtimeData = runtimeData ?? throw new ArgumentNullException(nameof(runtimeData));
             nodeStatesSnapshot = GetNodeStatesSnapshot(runtimeData).ToList();
-            snapshotsimulationTicksCounter = simulationTicks;
+            snapshotSimulationTicksCounter = simulationTicks;
             // Starvations are computed only on first access, and they are null when no deadlock
             // was found.
             deadlocks = new Lazy<List<WaitForGraph>>(FindAllStarvations);
@@ -75,7 +75,7 @@ namespace torneTec.Veos.Components.PortCommunication.Internal.Deadlocks
         {
             // Returns false for an empty snapshot or when the tick counter is 0, so the first tick
             // never reports a deadlock.
-            if (nodeStatesSnapshot == null || nodeStatesSnapshot.Count == 0 || snapshotsimulationTicksCounter == 0)
+            if (nodeStatesSnapshot == null || nodeStatesSnapshot.Count == 0 || snapshotSimulationTicksCounter == 0)
             {
                 return false;
             }
@@ -159,7 +159,7 @@ namespace torneTec.Veos.Components.PortCommunication.Internal.Deadlocks
                 return StarvationReason.OutputDisconnected;
             }
 
-            if (outPortNode.UpdateTimestamp < snapshotsimulationTicksCounter)
+            if (outPortNode.UpdateTimestamp < snapshotSimulationTicksCounter)
             {
                 return StarvationReason.OutputNotTriggered;
             }

@@ -84,7 +84,7 @@ namespace torneTec.Veos.Components.PortCommunication.Internal.Deadlocks
         {
             // The walk starts at edge 0, so at most the one cycle reachable from that edge is
             // found.
-            var traversedNods = new List<int>() { 0 };
+            var traversedEdges = new List<int>() { 0 };
             Starvation lastEdge = this.allStarvations[0];
 
             while (true)
@@ -95,15 +95,15 @@ namespace torneTec.Veos.Components.PortCommunication.Internal.Deadlocks
                     break;
                 }
 
-                int cycleStartIndex = traversedNods.IndexOf(nextIndex);
+                int cycleStartIndex = traversedEdges.IndexOf(nextIndex);
                 if (cycleStartIndex >= 0)
                 {
                     // Returns only the looping part; edges that led into the cycle stay unused for
                     // the chain pass.
-                    return traversedNods.GetRange(cycleStartIndex, traversedNods.Count - cycleStartIndex);
+                    return traversedEdges.GetRange(cycleStartIndex, traversedEdges.Count - cycleStartIndex);
                 }
 
-                traversedNods.Add(nextIndex);
+                traversedEdges.Add(nextIndex);
                 lastEdge = this.allStarvations[nextIndex];
             }
 
@@ -124,7 +124,7 @@ namespace torneTec.Veos.Components.PortCommunication.Internal.Deadlocks
                 usedEdges.UnionWith(cycleList);
             }
 
-            List<int> rootEdges = this.FindRootNodeIndexes();
+            List<int> rootEdges = this.FindRootEdgeIndexes();
 
             // Each pass adds the longest chain from a still-unused root, or, once no root is left,
             // the chain from the first unused edge.
@@ -153,7 +153,7 @@ namespace torneTec.Veos.Components.PortCommunication.Internal.Deadlocks
         /// A root edge is one whose input process is not the output of any edge, so nothing waits
         /// on it in turn.
         /// </summary>
-        private List<int> FindRootNodeIndexes()
+        private List<int> FindRootEdgeIndexes()
         {
             return Enumerable.Range(0, this.allStarvations.Count)
                 .Where(i => this.allStarvations.TrueForAll(o => this.allStarvations[i].InPort.VpuId != o.OutPort.VpuId)).ToList();
