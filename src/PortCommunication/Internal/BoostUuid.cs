@@ -51,8 +51,7 @@ namespace torneTec.Veos.Components.PortCommunication.Internal
             var b = (short)(b4 << 8 | b5);
             var c = (short)(b6 << 8 | b7);
 
-            var mg = new Guid(a, b, c, b8, b9, b10, b11, b12, b13, b14, b15);
-            return mg;
+            return new Guid(a, b, c, b8, b9, b10, b11, b12, b13, b14, b15);
         }
 
         /// <summary>

@@ -31,10 +31,7 @@ namespace torneTec.Veos.Components.PortCommunication.Internal
 
         public bool ContainsVpu(Guid vpuId)
         {
-            var runtimeData = sharedRuntimeData;
-            BoostUuid vuid = vpuId;
-
-            return NativeMethods.ContainsVpu(runtimeData, vuid);
+            return NativeMethods.ContainsVpu(sharedRuntimeData, vpuId);
         }
 
         /// <summary>

@@ -129,8 +129,7 @@ namespace torneTec.Veos.Components.PortCommunication.Internal.Deadlocks
                                                 .Select(bs => CreateStarvation(in bs))
                                                 .ToList();
 
-            var deadlockSets = SplitConnectedGraphs(starvations);
-            return deadlockSets;
+            return SplitConnectedGraphs(starvations);
         }
 
         [NotNull]
